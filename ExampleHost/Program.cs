@@ -1,8 +1,10 @@
 // The example host: does the native softphone's part for the three plug-ins, and no more.
 extern alias Video;
+extern alias CallHistory;
 
 using System;
 using System.Drawing;
+using System.IO;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
@@ -10,14 +12,61 @@ namespace ExampleHost
 {
 	public static class Program
 	{
+		/// <summary>What the host offers: the parts ask for these by name through ServiceExists.</summary>
+		public static bool bSiplink = true, bVideo = true, bSMS = true;
+
+		// The host's functions behind the PLUGINLINK, kept alive as long as the link.
+		private static readonly PLUGINLINK.ServiceExistsFunc serviceExists = ServiceExists;
+		private static readonly PLUGINLINK.CallServiceFunc callService = CallService;
+
+		/// <summary>
+		/// ExampleHost.exe [data folder] [--no-video] [--no-sms]
+		/// </summary>
 		[STAThread]
 		public static unsafe void Main(string[] args)
 		{
-			IntPtr link = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(PLUGINLINK)));
-			Marshal.StructureToPtr(new PLUGINLINK(), link, false);
+			string data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "ExampleHost");
+			foreach (string arg in args)
+			{
+				if (arg == "--no-video")
+					bVideo = false;
+				else if (arg == "--no-sms")
+					bSMS = false;
+				else
+					data = Path.GetFullPath(arg);
+			}
+			VippieCommon.Env.FolderAppDataDataUser = data;
+			VippieCommon.Env.FolderAppRecordingsUser = Path.Combine(data, "Recordings");
+			Directory.CreateDirectory(VippieCommon.Env.FolderAppRecordingsUser);
+
+			IntPtr link = NewLink();
 			Video::Loader.mInitializePluginLink(link);
+			CallHistory::Loader.mInitializePluginLink(link);
 
 			Application.Run(new HostForm());
+		}
+
+		public static IntPtr NewLink()
+		{
+			PLUGINLINK pluginLink = new PLUGINLINK();
+			pluginLink.ServiceExists = Marshal.GetFunctionPointerForDelegate(serviceExists);
+			pluginLink.CallService = Marshal.GetFunctionPointerForDelegate(callService);
+			IntPtr link = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(PLUGINLINK)));
+			Marshal.StructureToPtr(pluginLink, link, false);
+			return link;
+		}
+
+		private static int ServiceExists(string service)
+		{
+			bool exists = service == "Call" ? bSiplink : service == "VideoCall" ? bVideo : service == "SMS" ? bSMS : false;
+			return exists ? 1 : 0;
+		}
+
+		/// <summary>Prints each request: the service and the number it concerns.</summary>
+		private static int CallService(string service, IntPtr wParam, IntPtr lParam)
+		{
+			Console.WriteLine(service + ": " + Marshal.PtrToStringUni(wParam));
+			return 0;
 		}
 	}
 
@@ -42,6 +91,13 @@ namespace ExampleHost
 			AddItem(videoMenu, "Close conference", Keys.F7, video.Close);
 			menu.Items.Add(videoMenu);
 			MainMenuStrip = menu;
+
+			CallHistory::CallHistoryNamespace.CallHistory callHistory = new CallHistory::CallHistoryNamespace.CallHistory();
+			callHistory.InitializeComponentComplete();
+			callHistory.InitializeDB();
+			callHistory.LoadCallHistory();
+			callHistory.Dock = DockStyle.Right;
+			Controls.Add(callHistory);
 			Controls.Add(menu);
 		}
 

@@ -44,5 +44,15 @@ namespace VippieCommon
 		{
 			return new Bitmap(ImageSize, ImageSize);
 		}
+
+		public Image LoadPNGorBitmap(int id)
+		{
+			return LoadLibraryBitmap(id);
+		}
+
+		public Image LoadPNGorBitmap16(int id)
+		{
+			return LoadLibraryBitmap(id);
+		}
 	}
 }

@@ -95,6 +95,7 @@ namespace CallHistoryNamespace
             // One saved scroll position per tab, indexed by TabIndex; -1 marks a tab that has not
             // been scrolled yet.
             scroll_pos = new Int32[] { -1, -1, -1, -1, -1 };
+            InitializeComponent();
         }
 
         /// <summary>
@@ -171,10 +172,12 @@ namespace CallHistoryNamespace
             menu.LinksPersistInfo.Add(new LinkPersistInfo(menu_item_call, true));
 
             // VIDEO_BEGIN
+            // The item exists without the video feature too, since RefreshMenu always sets it;
+            // only its link is left out.
+            menu_item_video = new BarButtonItem();
             if (bVideo)
             {            
                 Bitmap bitmap_menu_call_video = (Bitmap)DataLibEx.Inst.LoadPNGorBitmap(1080);
-                menu_item_video = new BarButtonItem();
                 menu_item_video.Caption = video_call;
                 menu_item_video.Glyph = (Image)bitmap_menu_call_video;
                 // Item ids run in order; when the video item is present, every later id moves up
@@ -257,10 +260,9 @@ namespace CallHistoryNamespace
             {
                 callRecord = CallHisSQLite.getCallHisAtInd(i);
                 
-                // The record is read by raw offsets: text pointer at 0, an int at 4 used as image
-                // index, further strings at 8, 12 and 16. The struct layout must match these
-                // offsets.
-                listviewitem = new ListViewItem(new string(*(char**)((byte*)callRecord + 0)), *(Int32*)((byte*)callRecord + 4));
+                // The record's fields are read by name: the caption and, as image index, the call
+                // kind; the pointers' size differs between 32- and 64-bit processes.
+                listviewitem = new ListViewItem(new string(callRecord->caption), callRecord->type);
                 
                 // A major OS version below 6 gets a larger caption font than later versions.
                 if (objectCallHistory.MajorOSVersion < 6)//XP
@@ -271,18 +273,18 @@ namespace CallHistoryNamespace
                 data = new HistoryItemData();
                 // The recording file name travels in the Tag; an empty name means the entry has no
                 // recording.
-                data.m_rec_file = new string(*(char**)((byte*)callRecord + 16));
+                data.m_rec_file = new string(callRecord->recFile);
                 listviewitem.Tag = data;
 
                 subItemTo = new ListViewItem.ListViewSubItem();
-                subItemTo.Text = new string(*(char**)((byte*)callRecord + 8));
+                subItemTo.Text = new string(callRecord->details);
                 subItemTo.Font = new Font(FontFamily.GenericSansSerif, 7, FontStyle.Regular);
                 Color subcaptioncolor = Color.Gray;
                 subItemTo.ForeColor = subcaptioncolor;
                 listviewitem.SubItems.Add(subItemTo);
 
                 subItemMyNumber = new ListViewItem.ListViewSubItem();
-                subItemMyNumber.Text = new string(*(char**)((byte*)callRecord + 12));
+                subItemMyNumber.Text = new string(callRecord->myNumber);
                 subItemMyNumber.Font = new Font(FontFamily.GenericSansSerif, 7, FontStyle.Regular);
                 Color phonecolor = Color.Gray;
                 subItemMyNumber.ForeColor = phonecolor;
