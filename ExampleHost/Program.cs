@@ -1,6 +1,7 @@
 // The example host: does the native softphone's part for the three plug-ins, and no more.
 extern alias Video;
 extern alias CallHistory;
+extern alias AddressBook;
 
 using System;
 using System.Drawing;
@@ -14,26 +15,33 @@ namespace ExampleHost
 	{
 		/// <summary>What the host offers: the parts ask for these by name through ServiceExists.</summary>
 		public static bool bSiplink = true, bVideo = true, bSMS = true;
+		public static string login = "user", portal;
 
 		// The host's functions behind the PLUGINLINK, kept alive as long as the link.
 		private static readonly PLUGINLINK.ServiceExistsFunc serviceExists = ServiceExists;
 		private static readonly PLUGINLINK.CallServiceFunc callService = CallService;
 
 		/// <summary>
-		/// ExampleHost.exe [data folder] [--no-video] [--no-sms]
+		/// ExampleHost.exe [data folder] [--no-video] [--no-sms] [--login NAME] [--portal FOLDER]
 		/// </summary>
 		[STAThread]
 		public static unsafe void Main(string[] args)
 		{
-			string data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "ExampleHost");
-			foreach (string arg in args)
+			string appData = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+			string data = Path.Combine(appData, "ExampleHost");
+			portal = Path.Combine(appData, "ExampleHostPortal");
+			for (int i = 0; i < args.Length; i++)
 			{
-				if (arg == "--no-video")
+				if (args[i] == "--no-video")
 					bVideo = false;
-				else if (arg == "--no-sms")
+				else if (args[i] == "--no-sms")
 					bSMS = false;
+				else if (args[i] == "--login")
+					login = args[++i];
+				else if (args[i] == "--portal")
+					portal = Path.GetFullPath(args[++i]);
 				else
-					data = Path.GetFullPath(arg);
+					data = Path.GetFullPath(args[i]);
 			}
 			VippieCommon.Env.FolderAppDataDataUser = data;
 			VippieCommon.Env.FolderAppRecordingsUser = Path.Combine(data, "Recordings");
@@ -42,6 +50,7 @@ namespace ExampleHost
 			IntPtr link = NewLink();
 			Video::Loader.mInitializePluginLink(link);
 			CallHistory::Loader.mInitializePluginLink(link);
+			AddressBook::Loader.mInitializePluginLink(link);
 
 			Application.Run(new HostForm());
 		}
@@ -97,8 +106,40 @@ namespace ExampleHost
 			callHistory.InitializeDB();
 			callHistory.LoadCallHistory();
 			callHistory.Dock = DockStyle.Right;
+			AddressBook::AddressBookNamespace.AddressBook addressBook = NewAddressBook();
+			Shown += delegate { addressBook.contactList.Synch(); };
+			Controls.Add(addressBook);
 			Controls.Add(callHistory);
 			Controls.Add(menu);
+		}
+
+		/// <summary>
+		/// The address book with the host's features, login and portal.
+		/// </summary>
+		public static AddressBook::AddressBookNamespace.AddressBook NewAddressBook()
+		{
+			AddressBook::AddressBookNamespace.AddressBook.bSiplink = Program.bSiplink;
+			AddressBook::AddressBookNamespace.AddressBook.bVideo = Program.bVideo;
+			AddressBook::AddressBookNamespace.AddressBook.bSMS = Program.bSMS;
+			AddressBook::AddressBookNamespace.AddressBook addressBook = new AddressBook::AddressBookNamespace.AddressBook();
+			addressBook.login = Program.login;
+			addressBook.password = "secret";
+			addressBook.server = "localhost";
+			addressBook.portal_url = Program.portal;
+			addressBook.Dock = DockStyle.Fill;
+			addressBook.InitializeComponentComplete();
+
+			AddressBook::AddressBookNamespace.ContactList contactList = addressBook.contactList;
+			Portal.ClientCred cred = new Portal.ClientCred();
+			cred.login = addressBook.login;
+			cred.password = addressBook.password;
+			contactList.services = new Portal.Services(addressBook.portal_url);
+			contactList.servicesType = typeof(Portal.Services);
+			contactList.clientCred = cred;
+			contactList.clientCredType = typeof(Portal.ClientCred);
+			contactList.synchDataType = typeof(Portal.SynchData);
+			contactList.synchDataResultType = typeof(Portal.SynchDataResult);
+			return addressBook;
 		}
 
 		private static void AddItem(ToolStripMenuItem parent, string text, Keys key, Action action)

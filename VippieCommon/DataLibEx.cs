@@ -40,9 +40,13 @@ namespace VippieCommon
 			return strings.TryGetValue(id, out text) ? text : string.Empty;
 		}
 
+		/// <summary>A blank placeholder: a plain square of a pale colour that differs by id.</summary>
 		public Bitmap LoadLibraryBitmap(int id)
 		{
-			return new Bitmap(ImageSize, ImageSize);
+			Bitmap bitmap = new Bitmap(ImageSize, ImageSize);
+			using (Graphics graphics = Graphics.FromImage(bitmap))
+				graphics.Clear(Color.FromArgb(160 + id * 37 % 96, 160 + id * 59 % 96, 160 + id * 83 % 96));
+			return bitmap;
 		}
 
 		public Image LoadPNGorBitmap(int id)

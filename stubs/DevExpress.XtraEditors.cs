@@ -13,8 +13,102 @@ namespace DevExpress.XtraEditors
 	{
 	}
 
+	public enum LabelAutoSizeMode
+	{
+		Default,
+		None,
+		Horizontal,
+		Vertical,
+	}
+
 	public class LabelControl : Label
 	{
+		private readonly ToolTip toolTip = new ToolTip();
+		private LabelAutoSizeMode autoSizeMode = LabelAutoSizeMode.Default;
+
+		/// <summary>Horizontal sizes the label to its text; the others keep its size.</summary>
+		public LabelAutoSizeMode AutoSizeMode
+		{
+			get { return autoSizeMode; }
+			set { autoSizeMode = value; AutoSize = value == LabelAutoSizeMode.Horizontal; }
+		}
+
+		public string ToolTip
+		{
+			get { return toolTip.GetToolTip(this); }
+			set { toolTip.SetToolTip(this, value); }
+		}
+	}
+
+	public class PanelControl : Panel
+	{
+		public PanelControl()
+		{
+			BorderStyle = BorderStyle.FixedSingle;
+		}
+	}
+
+	public class AppearanceObject
+	{
+		public System.Drawing.Color BorderColor;
+	}
+
+	public class XtraScrollableControl : Panel
+	{
+		public readonly AppearanceObject Appearance = new AppearanceObject();
+
+		public XtraScrollableControl()
+		{
+			AutoScroll = true;
+		}
+	}
+
+	public class CheckEdit : CheckBox
+	{
+	}
+
+	public class MemoEdit : TextBox
+	{
+		public MemoEdit()
+		{
+			Multiline = true;
+			ScrollBars = ScrollBars.Vertical;
+		}
+	}
+
+	public class RepositoryItemComboBox
+	{
+		public RepositoryItemComboBox(ComboBox owner)
+		{
+			Items = owner.Items;
+		}
+
+		public ComboBox.ObjectCollection Items { get; private set; }
+	}
+
+	/// <summary>A combo box that picks one of its items.</summary>
+	public class ComboBoxEdit : ComboBox
+	{
+		public ComboBoxEdit()
+		{
+			DropDownStyle = ComboBoxStyle.DropDownList;
+			Properties = new RepositoryItemComboBox(this);
+		}
+
+		public RepositoryItemComboBox Properties { get; private set; }
+	}
+
+	public static class XtraMessageBox
+	{
+		public static DialogResult Show(string text, string caption, MessageBoxButtons buttons)
+		{
+			return MessageBox.Show(text, caption, buttons);
+		}
+
+		public static DialogResult Show(string text, string caption)
+		{
+			return MessageBox.Show(text, caption);
+		}
 	}
 
 	/// <summary>A one-line text box whose value is its text.</summary>

@@ -4,7 +4,7 @@ namespace AddressBookNamespace
 {
     #region ContactDlg
 
-    public class ContactDlg : ContactDlgBase
+    public partial class ContactDlg : ContactDlgBase
     {
         private bool addMode;
 
@@ -344,7 +344,7 @@ namespace AddressBookNamespace
 {
     using System;
 
-    public class AddressBook : System.Windows.Forms.Panel
+    public partial class AddressBook : System.Windows.Forms.Panel
     {
         #region PublicEnums
         public enum InactiveTimersEnum
@@ -453,6 +453,7 @@ namespace AddressBookNamespace
         public AddressBook()
         {
             objectAddressBook = this;
+            InitializeComponent();
         }
 
         public void SetUserInactivityTimer(AddressBook.InactiveTimersEnum it, uint period)
