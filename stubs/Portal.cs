@@ -4,6 +4,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Xml;
 using System.Xml.Serialization;
 
 namespace Portal
@@ -65,10 +66,11 @@ namespace Portal
 			string file = Path.Combine(folder, cred.login + ".xml");
 			lock (typeof(Services))
 			{
+				// The rows' text may hold control characters, which plain XML refuses.
 				Store store = new Store();
 				if (File.Exists(file))
-					using (Stream stream = File.OpenRead(file))
-						store = (Store)serializer.Deserialize(stream);
+					using (XmlReader reader = XmlReader.Create(file, new XmlReaderSettings { CheckCharacters = false }))
+						store = (Store)serializer.Deserialize(reader);
 
 				int time = ++store.time;
 				int[] group_ids = Merge(store, store.groups, data.groups, time);
@@ -81,8 +83,8 @@ namespace Portal
 				}
 				int[] contact_ids = Merge(store, store.contacts, data.contacts, time);
 
-				using (Stream stream = File.Create(file))
-					serializer.Serialize(stream, store);
+				using (XmlWriter writer = XmlWriter.Create(file, new XmlWriterSettings { CheckCharacters = false }))
+					serializer.Serialize(writer, store);
 
 				SynchDataResult result = new SynchDataResult();
 				result.synchro_time = time;

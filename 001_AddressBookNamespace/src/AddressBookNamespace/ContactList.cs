@@ -600,6 +600,8 @@ using VippieCommon;
 			// Both key and name are upper-cased, so the match ignores case and can hit anywhere in
 			// "first last".
 			key = key.ToUpper();
+			// An empty key matches every row, so clearing the box doesn't report a miss.
+			foundInList = String.IsNullOrEmpty(key);
 
 			if (fromBeginning || selectedContact == null)
 			{
@@ -929,6 +931,8 @@ using VippieCommon;
 				}
 			}
 
+			// The combo box shows the group that is shown again.
+			comboBoxGroup.SelectedItem = showingGroup;
 			ShowGroup(showingGroup);
 
 			if(selectedContact != null)
