@@ -931,7 +931,7 @@ using VippieCommon;
 				}
 			}
 
-			// The combo box shows the group that is shown again.
+			// The rebuilt combo box shows the group that is shown.
 			comboBoxGroup.SelectedItem = showingGroup;
 			ShowGroup(showingGroup);
 
