@@ -122,7 +122,7 @@ namespace AddressBookNamespace
 		private const char RecordSeparator = '\u001e';
 		private const char FieldSeparator = '\u001f';
 
-		public string PhonesText()
+		private string PhonesText()
 		{
 			List<string> records = new List<string>();
 			foreach (Phone phone in phones)
@@ -130,7 +130,7 @@ namespace AddressBookNamespace
 			return string.Join(RecordSeparator.ToString(), records.ToArray());
 		}
 
-		public string CustomsText()
+		private string CustomsText()
 		{
 			List<string> records = new List<string>();
 			foreach (Custom custom in customs)
