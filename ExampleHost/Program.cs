@@ -98,6 +98,7 @@ namespace ExampleHost
 			AddItem(videoMenu, "Leave conference", Keys.F5, video.Leave);
 			AddItem(videoMenu, "Pause", Keys.F6, video.Pause);
 			AddItem(videoMenu, "Close conference", Keys.F7, video.Close);
+			AddItem(videoMenu, "Swap preview", Keys.F8, video.SwapPreview);
 			menu.Items.Add(videoMenu);
 			MainMenuStrip = menu;
 

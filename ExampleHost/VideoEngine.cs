@@ -88,6 +88,15 @@ namespace ExampleHost
 			dialog.changeVideoConferenceStateDelegate(new idClass(0), new idClass(id));
 		}
 
+		public void SwapPreview()
+		{
+			if (dialog == null || conference.Count == 0)
+				return;
+			int id = conference[conference.Count - 1];
+			Console.WriteLine("video: call " + id + " swaps with the preview");
+			dialog.setPreview(id);
+		}
+
 		public void Pause()
 		{
 			if (dialog == null || calls.Count == 0)
@@ -105,6 +114,7 @@ namespace ExampleHost
 				return;
 			Console.WriteLine("video: conference closed");
 			dialog.videoConferenceClose();
+			dialog = null;
 		}
 	}
 }

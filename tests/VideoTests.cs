@@ -81,8 +81,17 @@ public class VideoTests
 		Assert.Equal(new Rectangle(w, h, w, h), calls[2].Bounds);
 		Assert.Equal(new Rectangle(0, h, w, h), preview.Bounds);
 
-		dialog.changeVideoConferenceStateDelegate(new idClass(1), new idClass(3));
-		dialog.changeVideoConferenceStateDelegate(new idClass(1), new idClass(4));
+		dialog.changeVideoConferenceStateDelegate(new idClass(0), new idClass(2));
+		Assert.Equal(Size.Empty, calls[2].Size);
+		Assert.Equal(new Rectangle(w, 0, w, h), calls[1].Bounds);
+		dialog.changeVideoConferenceStateDelegate(new idClass(0), new idClass(1));
+		dialog.changeVideoConferenceStateDelegate(new idClass(0), new idClass(0));
+		Assert.Equal(Size.Empty, calls[1].Size);
+		Assert.Equal(new Rectangle(Point.Empty, dialog.ClientSize), calls[0].Bounds);
+		Assert.Equal(0, dialog.Controls.GetChildIndex(preview));
+
+		for (int i = 0; i < 5; i++)
+			dialog.changeVideoConferenceStateDelegate(new idClass(1), new idClass(i));
 		w = dialog.ClientSize.Width / 3;
 		h = dialog.ClientSize.Height / 3;
 		Point[] tiles = { new Point(0, 0), new Point(w, 0), new Point(2 * w, 0), new Point(2 * w, h), new Point(2 * w, 2 * h) };
@@ -119,5 +128,16 @@ public class VideoTests
 		dialog.videoConferenceClose();
 		Assert.True(dialog.IsDisposed);
 		Assert.Empty(dialog.listVideoActive);
+
+		ExampleHost.VideoEngine engine = new ExampleHost.VideoEngine();
+		engine.AddCall();
+		engine.Join();
+		engine.Close();
+		engine.Pause();
+		engine.Join();
+		engine.Leave();
+		DialogMain[] before = Application.OpenForms.OfType<DialogMain>().ToArray();
+		engine.AddCall();
+		Assert.True(Application.OpenForms.OfType<DialogMain>().Except(before).Single().Visible);
 	}
 }

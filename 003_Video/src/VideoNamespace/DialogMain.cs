@@ -81,9 +81,10 @@ namespace VideoNamespace
 		}
 
 		/// <summary>
-		/// A non-zero state moves the call into the conference, zero moves it out.
+		/// A non-zero state moves the call into the conference, zero moves it out
+		/// and takes its window out of the picture until a layout uses it again.
 		/// </summary>
-		private void ChangeVideoConferenceState(idClass state, idClass callId)
+		unsafe private void ChangeVideoConferenceState(idClass state, idClass callId)
 		{
 			MyHwnd call = hVideoConf[callId.get_id()];
 
@@ -93,6 +94,8 @@ namespace VideoNamespace
 			call.inConf = state.get_id() != 0;
 			if (call.inConf)
 				listVideoConf.AddLast(call);
+			else
+				Module1.SetWindowPos(call.hwnd, 0, 0, 0, 0, 0, 0x0040/*SWP_SHOWWINDOW*/);
 
 			RearrangeVideo();
 			ResizeContent();
