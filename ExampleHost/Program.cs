@@ -87,7 +87,7 @@ namespace ExampleHost
 		public HostForm()
 		{
 			Text = "Example host";
-			ClientSize = new Size(640, 480);
+			ClientSize = new Size(680, 480);
 			StartPosition = FormStartPosition.Manual;
 			Location = new Point(660, 0);
 

@@ -96,6 +96,23 @@ namespace DevExpress.XtraEditors
 		}
 
 		public RepositoryItemComboBox Properties { get; private set; }
+
+		protected override bool ProcessDialogKey(Keys keyData)
+		{
+			return TabKey.MovedFocus(this, keyData, OnKeyDown) || base.ProcessDialogKey(keyData);
+		}
+	}
+
+	/// <summary>The editors raise KeyDown for Tab and Shift+Tab, which move on as usual unless its handler moved the focus.</summary>
+	internal static class TabKey
+	{
+		public static bool MovedFocus(Control editor, Keys keyData, Action<KeyEventArgs> keyDown)
+		{
+			if ((keyData & ~Keys.Shift) != Keys.Tab)
+				return false;
+			keyDown(new KeyEventArgs(keyData));
+			return !editor.Focused;
+		}
 	}
 
 	public static class XtraMessageBox
@@ -123,6 +140,11 @@ namespace DevExpress.XtraEditors
 		{
 			get { return Text; }
 			set { Text = value == null ? string.Empty : value.ToString(); }
+		}
+
+		protected override bool ProcessDialogKey(Keys keyData)
+		{
+			return TabKey.MovedFocus(this, keyData, OnKeyDown) || base.ProcessDialogKey(keyData);
 		}
 
 		protected override void OnTextChanged(EventArgs e)

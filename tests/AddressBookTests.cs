@@ -229,21 +229,39 @@ public class AddressBookTests : IDisposable
 		Assert.Equal(new[] { "Anna Lind" }, Shown());
 	}
 
+	/// <summary>A key press as the message loop hands it on: first as a dialog key, else to the control (then true).</summary>
+	private static bool Key(Control control, Keys key)
+	{
+		Message message = Message.Create(control.Handle, 0x0100/*WM_KEYDOWN*/, (IntPtr)key, IntPtr.Zero);
+		if (control.PreProcessMessage(ref message))
+			return false;
+		typeof(Control).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { message });
+		return true;
+	}
+
 	[Fact]
 	public void DeleteAsksAndNoKeepsYesRemovesForGood()
 	{
 		Add("Anna", "Berg");
 		Add("Bob", "Stone");
+		Add("Carl", "Berger");
 		Answer(box => Press("No")(box));
 		RightClick("Bob Stone", "Delete");
-		Assert.Equal(new[] { "Anna Berg", "Bob Stone" }, Shown());
+		Assert.Equal(new[] { "Anna Berg", "Bob Stone", "Carl Berger" }, Shown());
 
+		ViewInList deleted = Row("Bob Stone");
+		deleted.Select();
 		Answer(box => Press("Yes")(box));
 		RightClick("Bob Stone", "Delete");
 		Settle(book);
-		Assert.Equal(new[] { "Anna Berg" }, Shown());
+		Assert.Equal(new[] { "Anna Berg", "Carl Berger" }, Shown());
+		Assert.Null(book.contactList.selectedContact);
+		Assert.True(book.contactList.Focused);
+		Row("Anna Berg").Select();
+		Key(Row("Anna Berg"), Keys.Down);
+		Assert.Equal("Carl Berger", book.contactList.selectedContact.contactName());
 		book = Open("one");
-		Assert.Equal(new[] { "Anna Berg" }, Shown());
+		Assert.Equal(new[] { "Anna Berg", "Carl Berger" }, Shown());
 	}
 
 	[Fact]
@@ -363,5 +381,11 @@ public class AddressBookTests : IDisposable
 		Assert.Equal("Carl Berger", press(Keys.End));
 		Assert.Equal("Carl Berger", press(Keys.Down));
 		Assert.Equal("Anna Berg", press(Keys.Home));
+
+		book.contactList.Unselect();
+		Key(book.groupComboBox, Keys.Tab);
+		Assert.Equal("Anna Berg", book.contactList.selectedContact.contactName());
+		Assert.True(Key(Row("Anna Berg"), Keys.Tab));
+		Assert.True(book.findTextEdit.Focused);
 	}
 }

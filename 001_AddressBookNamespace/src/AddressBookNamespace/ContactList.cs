@@ -202,7 +202,16 @@ using VippieCommon;
             if(selected != null)
                 selected.BackgroundImage = null;
             selected = null;
+			AddressBook.objectAddressBook.contactList.selectedContact = null;
         }
+
+		/// <summary>
+		/// Tab and Shift+Tab reach vil_KeyPress, which moves the focus on.
+		/// </summary>
+		protected override bool IsInputKey(Keys keyData)
+		{
+			return (keyData & ~Keys.Shift) == Keys.Tab || base.IsInputKey(keyData);
+		}
 
 		private void vil_KeyPress(object sender, KeyEventArgs e)
 		{
@@ -728,7 +737,9 @@ using VippieCommon;
 					con.vil.Visible = false;
 			}
 
+			// Nothing stays selected, and the keyboard goes from the hidden rows to the list.
 			Unselect();
+			Focus();
 			synchronizeDelegate.BeginInvoke(null, null);
 		}
 

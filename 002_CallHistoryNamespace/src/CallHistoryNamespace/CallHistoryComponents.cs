@@ -69,7 +69,7 @@ namespace CallHistoryNamespace
             bmpRecStop16 = (Bitmap)DataLibEx.Inst.LoadPNGorBitmap16(1124);
 
             this.SuspendLayout();
-            this.Size = new Size(300, 450);
+            this.Size = new Size(340, 450);
 
             // 
             // tabControl
@@ -112,7 +112,7 @@ namespace CallHistoryNamespace
             listViewDevEx.ViewEx.View = View.Details;
             listViewDevEx.ViewEx.HeaderStyle = ColumnHeaderStyle.None;
             listViewDevEx.ViewEx.Columns.Add("", 120);
-            listViewDevEx.ViewEx.Columns.Add("", 90);
+            listViewDevEx.ViewEx.Columns.Add("", 105);
             listViewDevEx.ViewEx.Columns.Add("", 70);
             listViewDevEx.ViewEx.FullRowSelect = true;
             listViewDevEx.ViewEx.MouseClick += new MouseEventHandler(listViewEx_MouseClick);
@@ -138,6 +138,8 @@ namespace CallHistoryNamespace
         {
             XtraTabPage page = new XtraTabPage();
             page.Text = text;
+            // The size that the controls' bounds are laid out for, until the tab control sizes it.
+            page.Size = new Size(286, 400);
             page.TabIndex = tabControl.TabPages.Count;
             tabControl.TabPages.Add(page);
             return page;
