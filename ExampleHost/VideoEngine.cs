@@ -23,7 +23,7 @@ namespace ExampleHost
 		{
 			get
 			{
-				if (dialog == null || dialog.IsDisposed)
+				if (dialog == null)
 				{
 					dialog = new DialogMain();
 					calls.Clear();
