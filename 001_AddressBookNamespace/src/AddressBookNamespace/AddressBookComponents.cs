@@ -63,7 +63,7 @@ namespace AddressBookNamespace
             // 
             panelM = new Panel();
             panelM.Dock = DockStyle.Top;
-            panelM.Height = 56;
+            panelM.Size = new Size(300, 56);
 
             findPictureBox = new PictureBox();
             findPictureBox.Image = findImage;
