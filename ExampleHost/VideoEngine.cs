@@ -70,9 +70,9 @@ namespace ExampleHost
 
 		public void Join()
 		{
-			int id = calls.Find(c => !conference.Contains(c));
 			if (dialog == null || conference.Count == calls.Count)
 				return;
+			int id = calls.Find(c => !conference.Contains(c));
 			Console.WriteLine("video: call " + id + " joins the conference");
 			conference.Add(id);
 			dialog.changeVideoConferenceStateDelegate(new idClass(1), new idClass(id));
