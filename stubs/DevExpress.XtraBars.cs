@@ -86,16 +86,15 @@ namespace DevExpress.XtraBars
 	{
 		public BarManager Manager;
 		public readonly List<LinkPersistInfo> LinksPersistInfo = new List<LinkPersistInfo>();
-		/// <summary>Whether the menu may pop up.</summary>
-		public bool Visible = true;
+		/// <summary>Whether the menu is shown: from ShowPopup until it closes.</summary>
+		public bool Visible { get; private set; }
 		/// <summary>The menu last shown, until the next ShowPopup.</summary>
 		public ContextMenuStrip Strip;
 
 		public void ShowPopup(Point screenPoint)
 		{
-			if (!Visible)
-				return;
 			Strip = new ContextMenuStrip();
+			Strip.Closed += delegate { Visible = false; };
 			if (Manager != null)
 				Strip.Font = Manager.ItemsFont;
 			foreach (LinkPersistInfo link in LinksPersistInfo)
@@ -107,6 +106,7 @@ namespace DevExpress.XtraBars
 				menuItem.Enabled = item.Enabled;
 				Strip.Items.Add(menuItem);
 			}
+			Visible = true;
 			Strip.Show(screenPoint);
 		}
 	}

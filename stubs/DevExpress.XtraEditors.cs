@@ -128,10 +128,11 @@ namespace DevExpress.XtraEditors
 		}
 	}
 
-	/// <summary>A one-line text box whose value is its text.</summary>
+	/// <summary>A one-line text box whose value is its text; while EditValueChanging runs, Text still gives the old value.</summary>
 	public class TextEdit : TextBox
 	{
 		private string oldText = string.Empty;
+		private bool changing;
 
 		public event ChangingEventHandler EditValueChanging;
 		public event EventHandler EditValueChanged;
@@ -142,6 +143,12 @@ namespace DevExpress.XtraEditors
 			set { Text = value == null ? string.Empty : value.ToString(); }
 		}
 
+		public override string Text
+		{
+			get { return changing ? oldText : base.Text; }
+			set { base.Text = value; }
+		}
+
 		protected override bool ProcessDialogKey(Keys keyData)
 		{
 			return TabKey.MovedFocus(this, keyData, OnKeyDown) || base.ProcessDialogKey(keyData);
@@ -150,9 +157,11 @@ namespace DevExpress.XtraEditors
 		protected override void OnTextChanged(EventArgs e)
 		{
 			base.OnTextChanged(e);
+			changing = true;
 			if (EditValueChanging != null)
-				EditValueChanging(this, new ChangingEventArgs(oldText, Text));
-			oldText = Text;
+				EditValueChanging(this, new ChangingEventArgs(oldText, base.Text));
+			changing = false;
+			oldText = base.Text;
 			if (EditValueChanged != null)
 				EditValueChanged(this, EventArgs.Empty);
 		}

@@ -114,29 +114,31 @@ public class CallHistoryTests : IDisposable
 	}
 
 	[Fact]
-	public void MenuCallsVideoCallsAndTextsTheEntrysNumberThroughTheHost()
+	public void MenuCallsVideoCallsTextsAndChatsTheEntrysNumberThroughTheHost()
 	{
 		Choose("Carol <+1004>", "Call");
 		Choose("+1003", "Video call");
 		Choose("Bob <+1002>", "Send SMS");
-		Assert.Equal("Call: +1004\nVideoCall: +1003\nSMS: +1002\n", hostOutput.ToString().Replace("\r", ""));
+		history.bChat = true;
+		Choose("Dave <+1005>", "Chat");
+		Assert.Equal("Call: +1004\nVideoCall: +1003\nSMS: +1002\nChat: +1005\n", hostOutput.ToString().Replace("\r", ""));
 	}
 
 	[Fact]
 	public void MenuItemsFollowTheSelectionAndTheFeatures()
 	{
 		ToolStripItem[] one = RightClick("Alice <+1001>");
-		Assert.Equal(new[] { "Call", "Video call", "Send SMS", "Play recording", "Delete recording", "Remove entry" }, one.OfType<ToolStripMenuItem>().Select(i => i.Text));
-		Assert.Equal(new[] { true, true, true, false, false, true }, one.OfType<ToolStripMenuItem>().Select(i => i.Enabled));
+		Assert.Equal(new[] { "Call", "Video call", "Send SMS", "Chat", "Play recording", "Delete recording", "Remove entry" }, one.OfType<ToolStripMenuItem>().Select(i => i.Text));
+		Assert.Equal(new[] { true, true, true, false, false, false, true }, one.OfType<ToolStripMenuItem>().Select(i => i.Enabled));
 
 		ToolStripItem[] two = RightClick("Alice <+1001>", "Carol <+1004>");
-		Assert.Equal(new[] { false, false, false, false, true, true }, two.OfType<ToolStripMenuItem>().Select(i => i.Enabled));
+		Assert.Equal(new[] { false, false, false, false, false, true, true }, two.OfType<ToolStripMenuItem>().Select(i => i.Enabled));
 
 		ExampleHost.Program.bVideo = false;
 		history = Open();
 		ToolStripItem[] noVideo = RightClick("Carol <+1004>");
-		Assert.Equal(new[] { "Call", "Send SMS", "Play recording", "Delete recording", "Remove entry" }, noVideo.OfType<ToolStripMenuItem>().Select(i => i.Text));
-		Assert.True(noVideo.OfType<ToolStripMenuItem>().All(i => i.Enabled));
+		Assert.Equal(new[] { "Call", "Send SMS", "Chat", "Play recording", "Delete recording", "Remove entry" }, noVideo.OfType<ToolStripMenuItem>().Select(i => i.Text));
+		Assert.Equal(new[] { true, true, false, true, true, true }, noVideo.OfType<ToolStripMenuItem>().Select(i => i.Enabled));
 	}
 
 	[Fact]

@@ -120,28 +120,24 @@ namespace CallHistoryNamespace
 
             int selected_count = view.SelectedItems.Count;
 
-            // Computed before the visibility check, so the selection is scanned even when the menu
-            // stays hidden.
             bool bHasSelectedRecordingWithMetadata = RecSelectedHasAtLeastOne();
             
-            if (menu.Visible)
-            {
-                // Calling, messaging and chat act on one number, so they need exactly one selected
-                // entry.
-                menu_item_call.Enabled = (bSiplink && selected_count == 1) ? true : false;
-                menu_item_video.Enabled = (bSiplink && bVideo && selected_count == 1) ? true : false;
-                menu_item_send_sms.Enabled = (bSMS && selected_count == 1) ? true : false;
-                menu_item_chat.Enabled = (bChat && selected_count == 1) ? true : false;
-                // Playback takes only the first selected item, so it needs a single selection;
-                // delete works on several.
-                menu_item_rec_playstop.Enabled = (bHasSelectedRecordingWithMetadata && selected_count == 1) ? true : false;
-                menu_item_rec_delete.Enabled = bHasSelectedRecordingWithMetadata;
-                menu_item_remove.Enabled = true;
+            // Runs before the menu pops up, so the items are set while it is still hidden.
+            // Calling, messaging and chat act on one number, so they need exactly one selected
+            // entry.
+            menu_item_call.Enabled = (bSiplink && selected_count == 1) ? true : false;
+            menu_item_video.Enabled = (bSiplink && bVideo && selected_count == 1) ? true : false;
+            menu_item_send_sms.Enabled = (bSMS && selected_count == 1) ? true : false;
+            menu_item_chat.Enabled = (bChat && selected_count == 1) ? true : false;
+            // Playback takes only the first selected item, so it needs a single selection;
+            // delete works on several.
+            menu_item_rec_playstop.Enabled = (bHasSelectedRecordingWithMetadata && selected_count == 1) ? true : false;
+            menu_item_rec_delete.Enabled = bHasSelectedRecordingWithMetadata;
+            menu_item_remove.Enabled = true;
 
-                // Keeps the play/stop caption in step with the player state each time the menu
-                // opens.
-                RefreshPlayStop();
-            }
+            // Keeps the play/stop caption in step with the player state each time the menu
+            // opens.
+            RefreshPlayStop();
         }
         
         //Initialize context menu
@@ -207,6 +203,7 @@ namespace CallHistoryNamespace
             menu_item_chat.Caption = chat;
             menu_item_chat.Glyph = (Image)bitmap_menu_chat;
             menu_item_chat.Id = (2 + video_menu_item_offset);
+            menu.LinksPersistInfo.Add(new LinkPersistInfo(menu_item_chat));
 
             // Recording - Play/Stop
             menu_item_rec_playstop = new BarButtonItem();
@@ -436,7 +433,8 @@ namespace CallHistoryNamespace
 
         private void searchText_EditValueChanging(object sender, ChangingEventArgs e)
         {
-            UpdateListView();
+            // The editor still holds the old text here, so the filter takes the new value.
+            SetFilter(tabControl.SelectedTabPage.Text, e.NewValue as string);
         }
 
         //--------------------------------------------------------------
@@ -471,7 +469,7 @@ namespace CallHistoryNamespace
 
             SetFilter(selectedPage.Text, searchText.Text);
 
-            if (listViewDevEx.Scrollable != null)
+            if (listViewDevEx.Scrollable != null && scroll_pos[e.Page.TabIndex] >= 0)
                 listViewDevEx.Scrollable.VerticalScroll.Value = scroll_pos[e.Page.TabIndex];
         }
 
@@ -492,7 +490,9 @@ namespace CallHistoryNamespace
             thisListView = sender as ListView;
             
             // The selected entry's number is copied into a BSTR that number points at; each click
-            // allocates a new BSTR.
+            // allocates a new BSTR and frees the one before.
+            if (number != null)
+                System.Runtime.InteropServices.Marshal.FreeBSTR((System.IntPtr)number);
             ptr_number = System.Runtime.InteropServices.Marshal.StringToBSTR(GetNumberFromRecord(thisListView.SelectedItems[0].Text));
             number = (char*)ptr_number.ToPointer();
             
