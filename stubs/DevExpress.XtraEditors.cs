@@ -38,6 +38,13 @@ namespace DevExpress.XtraEditors
 			get { return toolTip.GetToolTip(this); }
 			set { toolTip.SetToolTip(this, value); }
 		}
+
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing)
+				toolTip.Dispose();
+			base.Dispose(disposing);
+		}
 	}
 
 	public class PanelControl : Panel

@@ -138,7 +138,9 @@ public class AddressBookTests : IDisposable
 	public void OpensWithTheStoredContactsSortedAndTheGroupCombo()
 	{
 		Add("Zed", "Alpha");
+		ViewInList zed = Row("Zed Alpha");
 		Add("anna", "Berg");
+		Assert.True(zed.IsDisposed);
 		Add("Bob", "Stone");
 		book = Open("one");
 		Assert.Equal(new[] { "anna Berg", "Bob Stone", "Zed Alpha" }, Shown());

@@ -126,6 +126,7 @@ using VippieCommon;
         {
             this.con = contact;
 			name.Text = contact.firstName + " " + contact.lastName;
+			name.ToolTip = name.Text;
 			name.ForeColor = System.Drawing.Color.Black;
 
 			CheckPossibilities();
@@ -908,6 +909,9 @@ using VippieCommon;
 			Contact con;
 			Group group;
 
+			// The old rows are replaced by new ones, so their controls are released.
+			foreach (ViewInList vil in vils)
+				vil.Dispose();
 			vils.Clear();
 			for  (int i = 0; i < contacts.Count; i ++)
 			{
