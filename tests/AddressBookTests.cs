@@ -375,7 +375,7 @@ public class AddressBookTests : IDisposable
 		Row("Anna Berg").Select();
 		Func<Keys, string> press = key =>
 		{
-			Call(book.contactList.selectedContact.vil, "vil_KeyPress", null, new KeyEventArgs(key));
+			Call(book.contactList.selectedContact.vil, "vil_KeyDown", null, new KeyEventArgs(key));
 			return book.contactList.selectedContact.contactName();
 		};
 		Assert.Equal("Bob Stone", press(Keys.Down));

@@ -558,7 +558,7 @@ namespace AddressBookNamespace
             ManageGroups();
         }
 
-        private void grup_Changed(object sender, System.EventArgs e)
+        private void groupComboBox_SelectedIndexChanged(object sender, System.EventArgs e)
         {
             Group group = null;
 

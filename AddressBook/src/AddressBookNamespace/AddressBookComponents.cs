@@ -80,7 +80,7 @@ namespace AddressBookNamespace
             groupComboBox = new VippieCommon.CtrlUtils.LockedComboBoxEdit();
             groupComboBox.Bounds = new Rectangle(24, 30, 268, 20);
             groupComboBox.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
-            groupComboBox.SelectedIndexChanged += new System.EventHandler(grup_Changed);
+            groupComboBox.SelectedIndexChanged += new System.EventHandler(groupComboBox_SelectedIndexChanged);
             groupComboBox.KeyDown += new KeyEventHandler(groupComboBox_KeyDown);
 
             panelM.Controls.Add(findPictureBox);

@@ -106,7 +106,7 @@ using VippieCommon;
 			phonePic.MouseDown += new System.Windows.Forms.MouseEventHandler(phonePic_MouseDown);
 
 			SetContact(contact);
-			KeyDown += new System.Windows.Forms.KeyEventHandler(vil_KeyPress);
+			KeyDown += new System.Windows.Forms.KeyEventHandler(vil_KeyDown);
         }
 
         #region IComparable Members
@@ -207,14 +207,14 @@ using VippieCommon;
         }
 
 		/// <summary>
-		/// Tab and Shift+Tab reach vil_KeyPress, which moves the focus on.
+		/// Tab and Shift+Tab reach vil_KeyDown, which moves the focus on.
 		/// </summary>
 		protected override bool IsInputKey(Keys keyData)
 		{
 			return (keyData & ~Keys.Shift) == Keys.Tab || base.IsInputKey(keyData);
 		}
 
-		private void vil_KeyPress(object sender, KeyEventArgs e)
+		private void vil_KeyDown(object sender, KeyEventArgs e)
 		{
 			int index = Parent.Controls.IndexOf(this);
 
@@ -504,7 +504,7 @@ using VippieCommon;
 
 		public ViewInList foundVil = null;
 
-		bool lockk = true;
+		bool locked = true;
 
 		public ContactList(VippieCommon.CtrlUtils.LockedComboBoxEdit comboGroup)
         {
@@ -624,7 +624,7 @@ using VippieCommon;
 				cindex = Controls.IndexOf(selectedContact.vil) - 1;
 			}
 
-			bool iResult;
+			bool found;
 
 			iresult = -1;
 			SuspendLayout();
@@ -666,14 +666,14 @@ using VippieCommon;
 			// The static flag is kept across calls, so a search that doesn't shrink the list still
 			// reports a hit if the previous search found one.
 			if (previousSearchNameWasFound && !shrinkList)
-				iResult = true;
+				found = true;
 			else
 			{						
 				previousSearchNameWasFound = foundInList;
-				iResult = foundInList;
+				found = foundInList;
 			}
 
-			return iResult;
+			return found;
 		}
 
 		public void AddContactLv(Contact con)
@@ -766,9 +766,9 @@ using VippieCommon;
 
 			SortVils();
 
-			// Nothing is laid out until SynchComplete clears lockk after the first sync, but the
+			// Nothing is laid out until SynchComplete clears locked after the first sync, but the
 			// rows are still sorted.
-			if (lockk)
+			if (locked)
 				return;
 			if(group != null)
 			{
@@ -900,7 +900,7 @@ using VippieCommon;
 
 		void SynchComplete()
 		{
-			lockk = false;
+			locked = false;
 			RefreshList();
 		}
 
@@ -956,7 +956,7 @@ using VippieCommon;
 
 		public bool IsLock()
 		{
-			return lockk;
+			return locked;
 		}
     }
 
