@@ -125,13 +125,13 @@ namespace CallHistoryNamespace
             // Runs before the menu pops up, so the items are set while it is still hidden.
             // Calling, messaging and chat act on one number, so they need exactly one selected
             // entry.
-            menu_item_call.Enabled = (bSiplink && selected_count == 1) ? true : false;
-            menu_item_video.Enabled = (bSiplink && bVideo && selected_count == 1) ? true : false;
-            menu_item_send_sms.Enabled = (bSMS && selected_count == 1) ? true : false;
-            menu_item_chat.Enabled = (bChat && selected_count == 1) ? true : false;
+            menu_item_call.Enabled = bSiplink && selected_count == 1;
+            menu_item_video.Enabled = bSiplink && bVideo && selected_count == 1;
+            menu_item_send_sms.Enabled = bSMS && selected_count == 1;
+            menu_item_chat.Enabled = bChat && selected_count == 1;
             // Playback takes only the first selected item, so it needs a single selection;
             // delete works on several.
-            menu_item_rec_playstop.Enabled = (bHasSelectedRecordingWithMetadata && selected_count == 1) ? true : false;
+            menu_item_rec_playstop.Enabled = bHasSelectedRecordingWithMetadata && selected_count == 1;
             menu_item_rec_delete.Enabled = bHasSelectedRecordingWithMetadata;
             menu_item_remove.Enabled = true;
 
@@ -162,8 +162,7 @@ namespace CallHistoryNamespace
             menu_item_call.Caption = call;
             // The number is a resource id for DataLibEx; the same call style loads every other
             // menu glyph.
-            Bitmap bitmap_menu_call = (Bitmap)DataLibEx.Inst.LoadPNGorBitmap(1077);
-            menu_item_call.Glyph = (Image)bitmap_menu_call;
+            menu_item_call.Glyph = DataLibEx.Inst.LoadPNGorBitmap(1077);
             menu_item_call.Id = 0;
             menu.LinksPersistInfo.Add(new LinkPersistInfo(menu_item_call, true));
 
@@ -173,9 +172,8 @@ namespace CallHistoryNamespace
             menu_item_video = new BarButtonItem();
             if (bVideo)
             {            
-                Bitmap bitmap_menu_call_video = (Bitmap)DataLibEx.Inst.LoadPNGorBitmap(1080);
                 menu_item_video.Caption = video_call;
-                menu_item_video.Glyph = (Image)bitmap_menu_call_video;
+                menu_item_video.Glyph = DataLibEx.Inst.LoadPNGorBitmap(1080);
                 // Item ids run in order; when the video item is present, every later id moves up
                 // by one through video_menu_item_offset.
                 menu_item_video.Id = 1;
@@ -186,10 +184,9 @@ namespace CallHistoryNamespace
             // VIDEO_END
 
             // Send SMS
-            Bitmap bitmap_menu_send_sms = (Bitmap)DataLibEx.Inst.LoadPNGorBitmap(924);
             menu_item_send_sms = new BarButtonItem();
             menu_item_send_sms.Caption = send_sms;
-            menu_item_send_sms.Glyph = (Image)bitmap_menu_send_sms;
+            menu_item_send_sms.Glyph = DataLibEx.Inst.LoadPNGorBitmap(924);
             // With video, SMS gets id 2 rather than 1, e.g. 1 + offset 1.
             menu_item_send_sms.Id = (1 + video_menu_item_offset);
             // Kept in a field so other code can reach the SMS link after the menu is built.
@@ -197,11 +194,10 @@ namespace CallHistoryNamespace
             menu.LinksPersistInfo.Add(lpiSendSMS);
 
             // Chat
-            Bitmap bitmap_menu_chat = (Bitmap)DataLibEx.Inst.LoadPNGorBitmap16(1100);
             menu_item_chat = new BarButtonItem();
             menu_item_chat.Enabled = false;
             menu_item_chat.Caption = chat;
-            menu_item_chat.Glyph = (Image)bitmap_menu_chat;
+            menu_item_chat.Glyph = DataLibEx.Inst.LoadPNGorBitmap16(1100);
             menu_item_chat.Id = (2 + video_menu_item_offset);
             menu.LinksPersistInfo.Add(new LinkPersistInfo(menu_item_chat));
 
@@ -211,21 +207,21 @@ namespace CallHistoryNamespace
             menu_item_rec_playstop.Id = (3 + video_menu_item_offset);
             menu_item_rec_playstop.Caption = str_rec_play;
             // Starts in the play state; the caption and glyph switch later with the player state.
-            menu_item_rec_playstop.Glyph = (Image)bmpRecPlay16;
+            menu_item_rec_playstop.Glyph = bmpRecPlay16;
             menu.LinksPersistInfo.Add(new LinkPersistInfo(menu_item_rec_playstop, true));
 
             // Recording - Delete
             menu_item_rec_delete = new BarButtonItem();
             menu_item_rec_delete.Enabled = true;
             menu_item_rec_delete.Caption = str_rec_delete;
-            menu_item_rec_delete.Glyph = (Image)DataLibEx.Inst.LoadPNGorBitmap16(1122);
+            menu_item_rec_delete.Glyph = DataLibEx.Inst.LoadPNGorBitmap16(1122);
             menu_item_rec_delete.Id = (4 + video_menu_item_offset);
             menu.LinksPersistInfo.Add(new LinkPersistInfo(menu_item_rec_delete));
 
             //Remove entry
             menu_item_remove = new BarButtonItem();
             menu_item_remove.Caption = remove;
-            menu_item_remove.Glyph = (Image)DataLibEx.Inst.LoadPNGorBitmap(923);
+            menu_item_remove.Glyph = DataLibEx.Inst.LoadPNGorBitmap(923);
             // Without video the ids are 0, 2, 3, 4, 5 for the linked items, 1 being free.
             menu_item_remove.Id = (5 + video_menu_item_offset);
             menu.LinksPersistInfo.Add(new LinkPersistInfo(menu_item_remove, true));
@@ -276,15 +272,13 @@ namespace CallHistoryNamespace
                 subItemTo = new ListViewItem.ListViewSubItem();
                 subItemTo.Text = new string(callRecord->details);
                 subItemTo.Font = new Font(FontFamily.GenericSansSerif, 7, FontStyle.Regular);
-                Color subcaptioncolor = Color.Gray;
-                subItemTo.ForeColor = subcaptioncolor;
+                subItemTo.ForeColor = Color.Gray;
                 listviewitem.SubItems.Add(subItemTo);
 
                 subItemMyNumber = new ListViewItem.ListViewSubItem();
                 subItemMyNumber.Text = new string(callRecord->myNumber);
                 subItemMyNumber.Font = new Font(FontFamily.GenericSansSerif, 7, FontStyle.Regular);
-                Color phonecolor = Color.Gray;
-                subItemMyNumber.ForeColor = phonecolor;
+                subItemMyNumber.ForeColor = Color.Gray;
                 listviewitem.SubItems.Add(subItemMyNumber);
 
                 // Each row is put in front, so the last record read ends up at the top.
@@ -479,7 +473,6 @@ namespace CallHistoryNamespace
         //--------------------------------------------------------------
         private unsafe void listViewEx_MouseClick(object sender, MouseEventArgs e)
         {
-            ListView thisListView = null;
             System.IntPtr ptr_number = default(System.IntPtr);
             ListView theListViewEx;
 
@@ -487,13 +480,11 @@ namespace CallHistoryNamespace
             if (theListViewEx == null || theListViewEx.SelectedItems.Count == 0)
                 return;
 
-            thisListView = sender as ListView;
-            
             // The selected entry's number is copied into a BSTR that number points at; each click
             // allocates a new BSTR and frees the one before.
             if (number != null)
                 System.Runtime.InteropServices.Marshal.FreeBSTR((System.IntPtr)number);
-            ptr_number = System.Runtime.InteropServices.Marshal.StringToBSTR(GetNumberFromRecord(thisListView.SelectedItems[0].Text));
+            ptr_number = System.Runtime.InteropServices.Marshal.StringToBSTR(GetNumberFromRecord(theListViewEx.SelectedItems[0].Text));
             number = (char*)ptr_number.ToPointer();
             
             // Any click refreshes the number; only a right click opens the menu at the cursor.
@@ -501,8 +492,7 @@ namespace CallHistoryNamespace
             {
                 RefreshMenu();
 
-                Point MouseLoc = Control.MousePosition;
-                menu.ShowPopup(MouseLoc);
+                menu.ShowPopup(Control.MousePosition);
             }
         }
 

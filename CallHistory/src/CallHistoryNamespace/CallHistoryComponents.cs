@@ -154,12 +154,12 @@ namespace CallHistoryNamespace
             if (wmPlayer.playState == WMPLib.WMPPlayState.wmppsPlaying)
             {
                 menu_item_rec_playstop.Caption = str_rec_stop;
-                menu_item_rec_playstop.Glyph = (Image)bmpRecStop16;
+                menu_item_rec_playstop.Glyph = bmpRecStop16;
             }
             else
             {
                 menu_item_rec_playstop.Caption = str_rec_play;
-                menu_item_rec_playstop.Glyph = (Image)bmpRecPlay16;
+                menu_item_rec_playstop.Glyph = bmpRecPlay16;
             }
         }
 
