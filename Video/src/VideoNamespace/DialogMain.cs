@@ -232,8 +232,7 @@ namespace VideoNamespace
 
 			// Create the window handles
 			ShowInTaskbar = false;
-			Point p = new Point(-1000, -1000);
-			this.Location = p;
+			this.Location = new Point(-1000, -1000);
 			this.Show();
 			this.Hide();
 			this.ShowInTaskbar = true;
@@ -317,8 +316,7 @@ namespace VideoNamespace
 			switch(sse)
 			{
 				case SplitScreenE.S_PREVIEW:
-                    IntPtr parent0 = this.Handle;
-                    Module1.SetParent(objectDM.hPreview.hwnd, parent0.ToInt32());
+                    Module1.SetParent(objectDM.hPreview.hwnd, this.Handle.ToInt32());
                     Module1.SetWindowPos(objectDM.hPreview.hwnd, 0, widthVideo, heightVideo, width, height, 0);
                     this.btnShowPreview.Visible = false;
                     this.btnHidePreview.Visible = false;
@@ -404,11 +402,9 @@ namespace VideoNamespace
 							Module1.EndDeferWindowPos(hdwp);
 							return;
 						}
-                        IntPtr parent1 = this.Handle;
-                        Module1.SetParent(objectDM.hPreview.hwnd, parent1.ToInt32());
+                        Module1.SetParent(objectDM.hPreview.hwnd, this.Handle.ToInt32());
 
-                        IntPtr hp = objectDM.btnHidePreview.Handle;
-                        Module1.SetParent(hp.ToInt32(), objectDM.hPreview.hwnd);
+                        Module1.SetParent(objectDM.btnHidePreview.Handle.ToInt32(), objectDM.hPreview.hwnd);
 
 						int v_top = (int) (heightVideo + (0.7 * height));
 						int v_height = (int) (0.3 * height);
@@ -426,8 +422,7 @@ namespace VideoNamespace
 							Module1.EndDeferWindowPos(hdwp);
 							return;
 						}
-                        IntPtr ba = objectDM.btnShowPreview.Handle;
-						Module1.SetParent(ba.ToInt32(), objectDM.hVideo);
+						Module1.SetParent(objectDM.btnShowPreview.Handle.ToInt32(), objectDM.hVideo);
 						Module1.SetWindowPos(objectDM.hPreview.hwnd, 0, 0, heightVideo, 0, 0, 0x0080/*SWP_HIDEWINDOW*/);
 						this.btnHidePreview.Visible = false;
 						if (objectDM.hPreview == null || objectDM.hPreview.hwnd == null)
@@ -529,7 +524,7 @@ namespace VideoNamespace
 			// btnShowPreview
 			// 
 			btnShowPreview = new SimpleButton();
-            btnShowPreview.Image = (Image)DataLibEx.Inst.LoadLibraryBitmap((int)VippieCommon.Bitmaps.IDB_VIDEO_SHOW);
+            btnShowPreview.Image = DataLibEx.Inst.LoadLibraryBitmap((int)VippieCommon.Bitmaps.IDB_VIDEO_SHOW);
             this.btnShowPreview.Width = btnShowPreview.Image.Width + 2;
             this.btnShowPreview.Height = btnShowPreview.Image.Height + 2;
 			this.btnShowPreview.Click += new EventHandler(btnShowPreview_Click);
@@ -539,7 +534,7 @@ namespace VideoNamespace
 			// btnHidePreview
 			// 
 			this.btnHidePreview = new SimpleButton();
-            btnHidePreview.Image = (Image)DataLibEx.Inst.LoadLibraryBitmap((int)VippieCommon.Bitmaps.IDB_VIDEO_HIDE);
+            btnHidePreview.Image = DataLibEx.Inst.LoadLibraryBitmap((int)VippieCommon.Bitmaps.IDB_VIDEO_HIDE);
             this.btnHidePreview.Width = btnHidePreview.Image.Width + 2;
             this.btnHidePreview.Height = btnHidePreview.Image.Height + 2;
 			this.btnHidePreview.Click += new EventHandler(btnHidePreview_Click);
