@@ -327,8 +327,7 @@ namespace AddressBookNamespace
 
         private Group ReadUIGroup()
         {
-            Group group = (Group)cbGroup.SelectedItem;
-            return group;
+            return (Group)cbGroup.SelectedItem;
         }
 
         private void UpdateUI()
@@ -440,8 +439,7 @@ namespace AddressBookNamespace
             ViewInList.menu.Manager = ViewInList.barManager;
             ViewInList.barManager.Form = this;
 
-            System.Drawing.Color backColor = this.BackColor;
-            this.mainToolStrip.BackColor = backColor;
+            this.mainToolStrip.BackColor = this.BackColor;
 
             // The dialog is built after contactList exists; its constructor reads
             // AddressBook.bSMS, so that flag must be set before this call.
@@ -532,15 +530,11 @@ namespace AddressBookNamespace
 
         public void ContactDeleteSelected(Contact con)
         {
-            Contact contact = null;
-
-            contact = con;
-
             // Only an explicit No cancels; any other result goes ahead with the delete.
-            if (DevExpress.XtraEditors.XtraMessageBox.Show(are_you_sure + " \"" + contact.firstName + " " + contact.lastName + "\"?", AddressBook.address_book, System.Windows.Forms.MessageBoxButtons.YesNo) == System.Windows.Forms.DialogResult.No)
+            if (DevExpress.XtraEditors.XtraMessageBox.Show(are_you_sure + " \"" + con.firstName + " " + con.lastName + "\"?", AddressBook.address_book, System.Windows.Forms.MessageBoxButtons.YesNo) == System.Windows.Forms.DialogResult.No)
                 return;
 
-            ContactDelete(contact);
+            ContactDelete(con);
         }
 
 
@@ -589,13 +583,11 @@ namespace AddressBookNamespace
             // A true result keeps the box white; false tints it MistyRose to signal no match.
             if (this.contactList.FindContact(name, true, bFilter))
             {
-                System.Drawing.Color white = System.Drawing.Color.White;
-                this.findTextEdit.BackColor = white;
+                this.findTextEdit.BackColor = System.Drawing.Color.White;
             }
             else
             {
-                System.Drawing.Color mistyrose = System.Drawing.Color.MistyRose;
-                this.findTextEdit.BackColor = mistyrose;
+                this.findTextEdit.BackColor = System.Drawing.Color.MistyRose;
             }
 
         }
@@ -628,8 +620,7 @@ namespace AddressBookNamespace
             }
             else if (e.KeyCode == System.Windows.Forms.Keys.Escape)
             {
-                System.Drawing.Color white = System.Drawing.Color.White;
-                this.findTextEdit.BackColor = white;
+                this.findTextEdit.BackColor = System.Drawing.Color.White;
                 // Both Text and EditValue are cleared; clearing raises EditValueChanged, which
                 // refilters with an empty name and resets the stored search length.
                 this.findTextEdit.Text = "";

@@ -113,11 +113,8 @@ using VippieCommon;
 
         int System.IComparable.CompareTo(object obj)
         {
-            Contact tmpContact = null;
-            tmpContact = ((ViewInList)obj).con;
             // Ordering is that of the contacts, so vils.Sort follows the Contact comparison.
-            int result = ((IComparable)con).CompareTo(tmpContact);
-            return result;
+            return ((IComparable)con).CompareTo(((ViewInList)obj).con);
         }
 
         #endregion
@@ -174,14 +171,12 @@ using VippieCommon;
 
         public int GetGroup()
         {
-            int group = con.id_group;
-            return group;
+            return con.id_group;
         }
 
         public Contact GetContact()
         {
-            Contact tmpCon = con;
-            return tmpCon;
+            return con;
         }
 
         public void Select()
@@ -354,8 +349,7 @@ using VippieCommon;
 			    }
 
 			    barManager.EndInit();
-				Point pt = System.Windows.Forms.Control.MousePosition;
-				menu.ShowPopup(pt);
+				menu.ShowPopup(System.Windows.Forms.Control.MousePosition);
 		    }
 		}
 
@@ -456,8 +450,7 @@ using VippieCommon;
 			menu.LinksPersistInfo.Add(new DevExpress.XtraBars.LinkPersistInfo(buttonItem));
 
 			barManager.EndInit();
-			Point pt = System.Windows.Forms.Control.MousePosition;
-			menu.ShowPopup(pt);
+			menu.ShowPopup(System.Windows.Forms.Control.MousePosition);
 		}
     }
     
@@ -510,9 +503,7 @@ using VippieCommon;
         {
 			comboBoxGroup = comboGroup;
 
-			string all_str;
-			all_str = VippieCommon.DataLibEx.Inst.LoadLibraryString(12016);
-			group_all = new Group(all_str);
+			group_all = new Group(VippieCommon.DataLibEx.Inst.LoadLibraryString(12016));
 			group_all.synchronized = true;
 			group_all.id = 0;
 
@@ -874,8 +865,7 @@ using VippieCommon;
 
 		public Group GetGroupByIdx(int idx)
 		{
-			Group group = (Group)grouplist.groups[idx];
-			return group;
+			return (Group)grouplist.groups[idx];
 		}
 
 		public void ShowFound(ViewInList vil)
