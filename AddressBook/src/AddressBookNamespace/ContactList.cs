@@ -854,13 +854,9 @@ using VippieCommon;
 
 		public long GetTimeInSeconds()
 		{
-			long seconds;
-			DateTime Now = DateTime.UtcNow;
-			// 621355968000000000 is the tick count of 1970-01-01 UTC and there are 10,000,000
-			// ticks per second, so this gives Unix seconds; a time 90 seconds after the epoch has
-			// 900,000,000 more ticks and returns 90.
-			seconds = (long)((Now.Ticks-621355968000000000)/10000000);
-			return seconds;
+			// 621355968000000000 is the tick count of 1970-01-01 UTC, so this gives Unix seconds; a
+			// time 90 seconds after the epoch has 900,000,000 more ticks and returns 90.
+			return (DateTime.UtcNow.Ticks-621355968000000000)/TimeSpan.TicksPerSecond;
 		}
 
 		public Group GetGroupByIdx(int idx)

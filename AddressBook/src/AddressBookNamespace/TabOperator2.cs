@@ -22,8 +22,8 @@ namespace AddressBookNamespace
 		{
 			Control c = null;
 
-			// Key value 9 is Tab; modifiers are not checked, so Shift+Tab matches too.
-			if (e.KeyValue == 9)
+			// Modifiers are not checked, so Shift+Tab matches too.
+			if (e.KeyValue == (int)Keys.Tab)
 			{
 				// Throws InvalidCastException if sender is not a Control.
 				c = (Control) sender;
